@@ -48,7 +48,7 @@ namespace Grommet.Net.XBee
     {
       var success = false;
       var result = new AutoResetEvent(false);
-      var tempPort = new SerialPort(portName);
+      var tempPort = new SerialPort(portName, baud);
 
       if (!tempPort.IsOpen && tempPort.BaudRate == baud)
       {

@@ -139,5 +139,56 @@ namespace TelraRa.Robotics.XBee
 		{ }
 	}
 
+	public class XBeeServiceOperations : PortSet<DsspDefaultLookup, DsspDefaultDrop, Connect, Disconnect, Get, HttpGet, DeviceMessageUpdate, DataSampleUpdate, DeviceOutputUpdate, Subscribe>
+	{
+	}
+
+	public class Get : Get<GetRequestType, PortSet<XBeeServiceState, Fault>>
+	{
+		public Get()
+			: base(new GetRequestType())
+		{ }
+	}
+
+	public class Subscribe : Subscribe<SubscribeRequestType, PortSet<SubscribeResponseType, Fault>>
+	{
+		public Subscribe()
+			: base(new SubscribeRequestType())
+		{ }
+	}
+
+	public class DataSampleUpdate : Update<DataSample, PortSet<DefaultUpdateResponseType, Fault>>
+	{
+		public DataSampleUpdate()
+			: base(new DataSample())
+		{ }
+		public DataSampleUpdate(DataSample sample)
+			: base(sample)
+		{ }
+	}
+
+	[DataContract]
+	[DisplayName("XBee service remote digital output command state")]
+	[Description("XBee service remote digital output command state")]
+	public class DeviceOutput
+	{
+		[DataMember]
+		public XBeeAddress64 DestinationAddress { get; set; }
+		[DataMember]
+		public byte OutputNumber { get; set; }
+		[DataMember]
+		public bool OutputState { get; set; }
+	}
+
+	public class DeviceOutputUpdate : Update<DeviceOutput, PortSet<DefaultUpdateResponseType, Fault>>
+	{
+		public DeviceOutputUpdate()
+			: base(new DeviceOutput())
+		{ }
+		public DeviceOutputUpdate(DeviceOutput state)
+			: base(state)
+		{ }
+	}
+
 	#endregion
 }

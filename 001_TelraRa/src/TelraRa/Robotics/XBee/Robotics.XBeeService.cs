@@ -62,7 +62,7 @@ namespace TelraRa.Robotics.XBee
 				// Used only when no stored state was loaded: 9600 baud in escaped API mode.
 				_state = new XBeeServiceState {
 					Baud = 9600,
-					ApiMode = "ApiOperationEscaped"
+					ApiMode = "Escaped"
 				};
 			}
 			base.Start();
