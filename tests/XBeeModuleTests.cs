@@ -161,6 +161,16 @@ namespace XBee.Tests
         }
 
         [Fact]
+        public void ApiModeTakesEscapeBytesAsData()
+        {
+            ApiFrameBuilder builder = new ApiFrameBuilder(ApiMode.Api);
+            foreach (byte b in new byte[] { 0x7E, 0x00, 0x02, 0x8A, 0x7D, 0xF8 })
+                builder.Append(b);
+            Assert.True(builder.IsComplete);
+            Assert.Equal(new byte[] { 0x8A, 0x7D }, builder.GetApiFrame().FrameData);
+        }
+
+        [Fact]
         public void ProbeFindsARadioAt19200AndNoneOnASilentLine()
         {
             Task answer = Task.Run(() =>
