@@ -171,7 +171,7 @@ namespace XBee.Tests
         }
 
         [Fact]
-        public void ProbeFindsARadioAt19200AndNoneOnASilentLine()
+        public async Task ProbeFindsARadioAt19200AndNoneOnASilentLine()
         {
             Task answer = Task.Run(() =>
             {
@@ -179,7 +179,7 @@ namespace XBee.Tests
                 radio.WriteFrame(0x88, command[1], command[2], command[3], 0, 0x40, 0xA1, 0xB2, 0xC3);
             });
             Assert.True(XBeeModule.TestComPortForXbee(pair.Module, 19200, ApiMode.Escaped));
-            answer.Wait();
+            await answer;
             Assert.False(XBeeModule.TestComPortForXbee(pair.Module, 19200, ApiMode.Escaped));
         }
 

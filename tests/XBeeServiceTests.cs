@@ -5,6 +5,7 @@ using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
 using System.Threading;
+using System.Threading.Tasks;
 using Microsoft.Dss.ServiceModel.Dssp;
 using TelraRa.Robotics.XBee.Proxy;
 using W3C.Soap;
@@ -60,7 +61,7 @@ namespace XBee.Tests
         }
 
         [Fact]
-        public void StatePageShowsTheState()
+        public async Task StatePageShowsTheState()
         {
             TcpListener free = new TcpListener(IPAddress.Loopback, 0);
             free.Start();
@@ -69,7 +70,7 @@ namespace XBee.Tests
             using (Host host = new Host(store, webPort))
             using (HttpClient web = new HttpClient())
             {
-                string page = web.GetStringAsync("http://localhost:" + webPort + "/XBeeService").Result;
+                string page = await web.GetStringAsync("http://localhost:" + webPort + "/XBeeService");
                 Assert.Contains("<td>9600</td>", page);
                 Assert.Contains("<td>Escaped</td>", page);
             }

@@ -33,7 +33,7 @@ namespace Microsoft.Ccr.Core
             Types = types;
         }
 
-        public Type[] Types { get; private set; }
+        internal Type[] Types { get; private set; }
 
         public void PostUnknownType(object item)
         {

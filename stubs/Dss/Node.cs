@@ -67,7 +67,7 @@ namespace Microsoft.Dss.Core
                             RuntimeHelpers.RunClassConstructor(type.TypeHandle);
                     }
                 }
-                catch (Exception e) when (e is BadImageFormatException || e is FileLoadException || e is ReflectionTypeLoadException)
+                catch (Exception e) when (e is BadImageFormatException || e is IOException || e is ReflectionTypeLoadException)
                 {
                 }
             }
