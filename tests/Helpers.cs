@@ -139,14 +139,8 @@ namespace XBee.Tests
             return port.Receive(TimeSpan.FromSeconds(10));
         }
 
-        /// <summary>
-        /// Frames still on the line when it goes end the module's read with an exception, so what
-        /// follows a reply (the rest of the node info after Connect, a sample after an output) is
-        /// let in first.
-        /// </summary>
         public void Dispose()
         {
-            Thread.Sleep(500);
             node.Stop();
             radio.Kill();
             Pair.Dispose();

@@ -90,12 +90,11 @@ namespace XBee.Tests
         }
 
         [Fact]
-        public void DisconnectClosesThePort()
+        public void DisconnectClosesThePortWhileTheNodeInfoStillArrives()
         {
             using (Host host = new Host(store))
             {
                 Assert.IsType<DefaultUpdateResponseType>(Host.Reply(host.XBee.Connect(new ConnectRequest { SerialPort = host.Pair.Module })));
-                Thread.Sleep(500); // the rest of the node info arrives after Connect
                 Assert.IsType<DefaultUpdateResponseType>(Host.Reply(host.XBee.Disconnect()));
                 Assert.False(Assert.IsType<XBeeServiceState>(Host.Reply(host.XBee.Get())).IsConnected);
             }

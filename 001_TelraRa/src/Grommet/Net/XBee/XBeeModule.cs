@@ -554,24 +554,32 @@ namespace Grommet.Net.XBee
 
     /// <summary>
     /// Bytes are fed one at a time, so several frames in one event are each dispatched. The builder
-    /// is reset after each one. Callbacks and events run on the SerialPort event thread.
+    /// is reset after each one. Callbacks and events run on the SerialPort event thread. A port
+    /// closed meanwhile (by Close, by the probe once its reply came, or by losing the line) ends the
+    /// loop.
     /// </summary>
     private void Serial_DataReceived(object sender, SerialDataReceivedEventArgs e)
     {
-      if (SerialPort.BytesToRead <= 0)
-        return;
-
-      byte[] buffer = new byte[1];
-      while (SerialPort.BytesToRead > 0)
+      try
       {
-        SerialPort.Read(buffer, 0, 1);
-        frameBuilder.Append(buffer[0]);
+        if (SerialPort.BytesToRead <= 0)
+          return;
 
-        if (frameBuilder.IsComplete)
+        byte[] buffer = new byte[1];
+        while (SerialPort.BytesToRead > 0)
         {
-          ReceivedApiFrame(frameBuilder.GetApiFrame());
-          frameBuilder.Reset();
+          SerialPort.Read(buffer, 0, 1);
+          frameBuilder.Append(buffer[0]);
+
+          if (frameBuilder.IsComplete)
+          {
+            ReceivedApiFrame(frameBuilder.GetApiFrame());
+            frameBuilder.Reset();
+          }
         }
+      }
+      catch (InvalidOperationException ex) when (ex is ObjectDisposedException || !SerialPort.IsOpen)
+      {
       }
     }
 
