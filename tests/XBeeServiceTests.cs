@@ -101,10 +101,11 @@ namespace XBee.Tests
         }
 
         [Fact]
-        public void MessageToAKnownRadioIsDelivered_AnUnknownOneGivesAFaultNamingTheStatus()
+        public void MessageToAKnownRadioIsDelivered_AnUnknownOneOrNoControllerGivesAFault()
         {
             using (Host host = new Host(store))
             {
+                Assert.Contains("no controller", FaultText(Host.Reply(host.XBee.DeviceMessageUpdate(new DeviceMessage { DestinationAddress = Radio(0x40A1B2C3), Message = "hello" }))));
                 Assert.IsType<DefaultUpdateResponseType>(Host.Reply(host.XBee.Connect(new ConnectRequest { SerialPort = host.Pair.Module })));
                 Assert.IsType<DefaultUpdateResponseType>(Host.Reply(host.XBee.DeviceMessageUpdate(new DeviceMessage { DestinationAddress = Radio(0x40A1B2C3), Message = "hello" })));
                 Assert.Contains("AddressNotFound", FaultText(Host.Reply(host.XBee.DeviceMessageUpdate(new DeviceMessage { DestinationAddress = Radio(0x40FFFFFF), Message = "hello" }))));
@@ -112,10 +113,11 @@ namespace XBee.Tests
         }
 
         [Fact]
-        public void OutputFourSwitches_OutputEightIsNotSupported()
+        public void OutputFourSwitches_OutputEightOrNoControllerGivesAFault()
         {
             using (Host host = new Host(store))
             {
+                Assert.Contains("no controller", FaultText(Host.Reply(host.XBee.DeviceOutputUpdate(new DeviceOutput { DestinationAddress = Radio(0x40A1B2C3), OutputNumber = 4, OutputState = true }))));
                 Assert.IsType<DefaultUpdateResponseType>(Host.Reply(host.XBee.Connect(new ConnectRequest { SerialPort = host.Pair.Module })));
                 Assert.Contains("Output number not supported.", FaultText(Host.Reply(host.XBee.DeviceOutputUpdate(new DeviceOutput { DestinationAddress = Radio(0x40A1B2C3), OutputNumber = 8, OutputState = true }))));
                 Assert.IsType<DefaultUpdateResponseType>(Host.Reply(host.XBee.DeviceOutputUpdate(new DeviceOutput { DestinationAddress = Radio(0x40A1B2C3), OutputNumber = 4, OutputState = true })));

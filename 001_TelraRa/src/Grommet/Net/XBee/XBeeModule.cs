@@ -598,9 +598,10 @@ namespace Grommet.Net.XBee
     /// </summary>
     public void DropCallback(byte frameID)
     {
-      if (frameBuffer[frameID] != null)
+      ApiFrame frame = frameBuffer[frameID];
+      if (frame != null)
       {
-        frameBuffer[frameID].Callback = null;
+        frame.Callback = null;
         frameBuffer[frameID] = null;
       }
     }

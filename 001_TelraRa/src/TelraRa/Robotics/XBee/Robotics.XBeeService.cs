@@ -31,7 +31,7 @@ namespace TelraRa.Robotics.XBee
 
 		[ServiceState(StateTransform = "TelraRa.Robotics.XBee.XBeeServiceState.xslt")]
 		[InitialStatePartner(Optional = true, ServiceUri = "/mountpoint/store/TelraRa.XBeeServiceState.xml")]
-		private XBeeServiceState _state = new XBeeServiceState();		
+		private XBeeServiceState _state = null;		
 
 		[ServicePort("/XBeeService", AllowMultipleInstances=false)]
 		private XBeeServiceOperations _mainPort = new XBeeServiceOperations();        
@@ -196,8 +196,8 @@ namespace TelraRa.Robotics.XBee
 		[ServiceHandler(ServiceHandlerBehavior.Exclusive)]
 		public IEnumerator<ITask> DeviceMessageUpdateHandler(DeviceMessageUpdate sendMessage)
 		{
-            // With no controller the request gets no reply at all, neither success nor fault; the
-            // same holds on success below.
+            // With no controller the request gets a fault; otherwise the controller answers it once
+            // the delivery status arrives.
             if (_controller != null)
             {
                 try
@@ -216,6 +216,8 @@ namespace TelraRa.Robotics.XBee
                     sendMessage.ResponsePort.Post(fault);
                 }
             }
+            else
+                sendMessage.ResponsePort.Post(new SoapFault("Error from XBee service: no controller connected."));
 			yield break;
 		}
 
@@ -229,8 +231,8 @@ namespace TelraRa.Robotics.XBee
 		[ServiceHandler(ServiceHandlerBehavior.Exclusive)]
 		public IEnumerator<ITask> DeviceOutputUpdateHandler(DeviceOutputUpdate sendMessage)
 		{
-   	         // As with text messages, no response is posted on success or when there is no
-   	         // controller.
+   	         // As with text messages, the controller answers the request, and with no controller it
+   	         // gets a fault.
    	         if (_controller != null)
             {
                 try
@@ -249,6 +251,8 @@ namespace TelraRa.Robotics.XBee
                     sendMessage.ResponsePort.Post(fault);
                 }
             }
+            else
+                sendMessage.ResponsePort.Post(new SoapFault("Error from XBee service: no controller connected."));
 			yield break;
 		}
 
