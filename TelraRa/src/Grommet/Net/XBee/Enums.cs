@@ -7,7 +7,7 @@ namespace Grommet.Net.XBee
     {
         ATCommand = 0x08,
         ZigBeeTransmitRequest = 0x10,
-        RemoteATCommmand = 0x17,
+        RemoteATCommand = 0x17,
         ATCommandResponse = 0x88,
         ModemStatus = 0x8A,
         ZigBeeTransmitStatus = 0x8B,

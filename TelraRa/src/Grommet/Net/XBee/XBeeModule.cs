@@ -18,7 +18,7 @@ namespace Grommet.Net.XBee
 
     #endregion
 
-    #region Instance Varrilables
+    #region Instance Variables
 
     public SerialPort SerialPort { get; set; }
     public CurrentNodeInfo CurrentNode { get; private set; }
@@ -47,7 +47,6 @@ namespace Grommet.Net.XBee
     public static bool TestComPortForXbee(string portName, int baud, ApiMode apiMode)
     {
       var success = false;
-      var result = new AutoResetEvent(false);
       var tempPort = new SerialPort(portName, baud);
 
       if (!tempPort.IsOpen && tempPort.BaudRate == baud)
@@ -268,7 +267,7 @@ namespace Grommet.Net.XBee
       if (!HasBytes(frame, 4))
         return;
 
-      byte frameID = frame.FrameData[1];
+      byte frameID = frame.FrameData[frameIdentifier];
       XBeeCommand command = (XBeeCommand) BigEndianConvert.ToUInt16(frame.FrameData, 2);
       ApiFrame retFrame = frameBuffer[frameID];
 
@@ -291,7 +290,7 @@ namespace Grommet.Net.XBee
       if (!HasBytes(frame, 2))
         return;
 
-      byte frameID = frame.FrameData[1];
+      byte frameID = frame.FrameData[frameIdentifier];
       ApiFrame retFrame = frameBuffer[frameID];
 
       if (retFrame != null)
@@ -330,7 +329,7 @@ namespace Grommet.Net.XBee
       if (!HasBytes(frame, 2))
         return;
 
-      byte frameID = frame.FrameData[1];
+      byte frameID = frame.FrameData[frameIdentifier];
       ApiFrame retFrame = frameBuffer[frameID];
 
       if (retFrame != null)
@@ -424,13 +423,11 @@ namespace Grommet.Net.XBee
       byte frameID = GetNextFrameID();
 
       byte[] header = new byte[4];
-      header[0] = (byte) FrameType.ATCommand;
-      header[1] = frameID;
+      header[apiIdentifier] = (byte) FrameType.ATCommand;
+      header[frameIdentifier] = frameID;
       Utility.InsertValueIntoArray(header, 2, 2, (ushort) command);
 
-      byte[] tmp1 = System.Text.Encoding.UTF8.GetBytes(value);
-      byte[] tmp2 = new byte[1];
-      byte[] values = Utility.CombineArrays(tmp1, tmp2);
+      byte[] values = Utility.CombineArrays(System.Text.Encoding.UTF8.GetBytes(value), new byte[1]);
 
       frame.FrameData = Utility.CombineArrays(header, values);
       frame.Callback = callback;
@@ -447,12 +444,12 @@ namespace Grommet.Net.XBee
       byte frameID = GetNextFrameID();
 
       byte[] values = new byte[4 + size];
-      values[0] = (byte) FrameType.ATCommand;
-      values[1] = frameID;
+      values[apiIdentifier] = (byte) FrameType.ATCommand;
+      values[frameIdentifier] = frameID;
 
-      byte[] tmp = BigEndianConvert.GetBytes((ushort) command);
-      values[2] = tmp[0];
-      values[3] = tmp[1];
+      byte[] commandBytes = BigEndianConvert.GetBytes((ushort) command);
+      values[2] = commandBytes[0];
+      values[3] = commandBytes[1];
 
       if (size > 0)
         Utility.InsertValueIntoArray(values, 4, size, value);
@@ -484,19 +481,19 @@ namespace Grommet.Net.XBee
     {
       ApiFrame frame = new ApiFrame();
 
-      byte[] temp = new byte[14];
-      temp[0] = (byte) FrameType.ZigBeeTransmitRequest;
-      temp[1] = GetNextFrameID();
+      byte[] header = new byte[14];
+      header[apiIdentifier] = (byte) FrameType.ZigBeeTransmitRequest;
+      header[frameIdentifier] = GetNextFrameID();
       // A zero 16-bit address forces the serial to 0 as well.
       if (destinationAddress == 0)
         destinationSerialNumber = 0;
 
-      Utility.InsertValueIntoArray(temp, 2, 4, (uint) (destinationSerialNumber >> 32));
-      Utility.InsertValueIntoArray(temp, 6, 4, (uint) (destinationSerialNumber & UInt32.MaxValue));
-      Utility.InsertValueIntoArray(temp, 10, 2, destinationAddress);
-      Utility.InsertValueIntoArray(temp, 12, 2, 0u);
+      Utility.InsertValueIntoArray(header, 2, 4, (uint) (destinationSerialNumber >> 32));
+      Utility.InsertValueIntoArray(header, 6, 4, (uint) (destinationSerialNumber & UInt32.MaxValue));
+      Utility.InsertValueIntoArray(header, 10, 2, destinationAddress);
+      Utility.InsertValueIntoArray(header, 12, 2, 0u);
 
-      frame.FrameData = Utility.CombineArrays(temp, data);
+      frame.FrameData = Utility.CombineArrays(header, data);
       frame.Callback = callback;
 
       return SendApiFrame(frame);
@@ -526,24 +523,23 @@ namespace Grommet.Net.XBee
 
       byte frameID = GetNextFrameID();
 
-      byte[] temp = new byte[15 + size];
-      temp[0] = (byte) FrameType.RemoteATCommmand;
-      temp[1] = frameID;
+      byte[] values = new byte[15 + size];
+      values[apiIdentifier] = (byte) FrameType.RemoteATCommand;
+      values[frameIdentifier] = frameID;
       if (destinationAddress == 0)
         destinationSerialNumber = 0;
 
-      Utility.InsertValueIntoArray(temp, 2, 4, (uint) (destinationSerialNumber >> 32));
-      Utility.InsertValueIntoArray(temp, 6, 4, (uint) (destinationSerialNumber & UInt32.MaxValue));
-      Utility.InsertValueIntoArray(temp, 10, 2, destinationAddress);
+      Utility.InsertValueIntoArray(values, 2, 4, (uint) (destinationSerialNumber >> 32));
+      Utility.InsertValueIntoArray(values, 6, 4, (uint) (destinationSerialNumber & UInt32.MaxValue));
+      Utility.InsertValueIntoArray(values, 10, 2, destinationAddress);
 
-      temp[12] = 0x02;
+      values[12] = 0x02;
 
-      Utility.InsertValueIntoArray(temp, 13, 2, (ushort) command);
-      Utility.InsertValueIntoArray(temp, 15, size, value);
+      Utility.InsertValueIntoArray(values, 13, 2, (ushort) command);
+      Utility.InsertValueIntoArray(values, 15, size, value);
 
-      frame.FrameData = temp;
+      frame.FrameData = values;
       frame.Callback = callback;
-      frame.Serialize();
 
       return SendApiFrame(frame);
     }
