@@ -24,7 +24,7 @@ namespace TelraRa.Robotics.XBee
 		{
 			// A ushort sample holds at most 16 bits, so sizes from 1 to 16 are accepted.
 			if(size == 0 || size > 16)
-				throw new ArgumentException("size parameter out of range."); ;
+				throw new ArgumentException("size parameter out of range.");
 			
 			int i = 0;
 			DIO = new bool[size];

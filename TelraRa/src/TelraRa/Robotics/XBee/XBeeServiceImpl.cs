@@ -231,7 +231,7 @@ namespace TelraRa.Robotics.XBee
             XBeeAddress64 addr = message.Body.DestinationAddress;
             // Zero means no output was chosen. Numbers 8 and 9, and anything above 13, have no
             // mapping and are rejected below.
-            XBeeCommand cmd = (XBeeCommand)0;
+            XBeeCommand cmd = 0;
             byte value = 0;
             switch (message.Body.OutputNumber)
             {
@@ -248,7 +248,7 @@ namespace TelraRa.Robotics.XBee
                 case 12: cmd = XBeeCommand.Dio12Configuration; break;
                 case 13: cmd = XBeeCommand.Dio13Configuration; break;
             }
-            if ((ushort)cmd == 0)
+            if (cmd == 0)
             {
                 throw new ArgumentException("Output number not supported.");
             }
