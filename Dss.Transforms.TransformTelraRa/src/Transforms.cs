@@ -14,10 +14,10 @@ namespace Dss.Transforms.TransformTelraRa
     public class Transforms : TransformBase
     {
 
-        private static global::TelraRa.Robotics.XBee.Proxy.DisconnectRequest _cachedInstance0;
+        private static global::TelraRa.Robotics.XBee.Proxy.DisconnectRequest _cachedProxyDisconnectRequest;
 
 
-        private static global::TelraRa.Robotics.XBee.DisconnectRequest _cachedInstance;
+        private static global::TelraRa.Robotics.XBee.DisconnectRequest _cachedDisconnectRequest;
 
 
         /// <summary>
@@ -27,8 +27,8 @@ namespace Dss.Transforms.TransformTelraRa
         static Transforms()
         {
             // Only one instance per direction exists for the lifetime of the process.
-            _cachedInstance0 = new global::TelraRa.Robotics.XBee.Proxy.DisconnectRequest();
-            _cachedInstance = new global::TelraRa.Robotics.XBee.DisconnectRequest();
+            _cachedProxyDisconnectRequest = new global::TelraRa.Robotics.XBee.Proxy.DisconnectRequest();
+            _cachedDisconnectRequest = new global::TelraRa.Robotics.XBee.DisconnectRequest();
             Register();
         }
 
@@ -88,7 +88,7 @@ namespace Dss.Transforms.TransformTelraRa
             // Every proxy DisconnectRequest maps to this one shared instance, and the input is
             // never read. That only works while DisconnectRequest carries no per-request data;
             // adding a field means building a new object here and copying it.
-            return _cachedInstance;
+            return _cachedDisconnectRequest;
         }
 
 
@@ -96,7 +96,7 @@ namespace Dss.Transforms.TransformTelraRa
         {
             // Same shared-instance rule in the other direction: all callers get the same proxy
             // object back, so nothing may store state on it.
-            return _cachedInstance0;
+            return _cachedProxyDisconnectRequest;
         }
 
 
